@@ -51,13 +51,18 @@ namespace KNmEstmiBD.Tests
             this.servidor = servidor;
         }
 
+        private int Login(KNmEstmi k, string clave, out object p_data_out, out string p_txtError)
+        {
+            return k.ProgramLogin(new object[] { "ana", clave }, out p_data_out, out p_txtError);
+        }
+
         private KNmEstmi Conectar()
         {
             var k = new KNmEstmi();
             k.Set_Appserver("localhost", servidor.Puerto);
             object p_data_out;
             string p_txtError;
-            Assert.Equal(0, k.ProgramLogin(new object[] { "ana", "secreto" }, out p_data_out, out p_txtError));
+            Assert.Equal(0, Login(k, "secreto", out p_data_out, out p_txtError));
             return k;
         }
 
@@ -78,18 +83,17 @@ namespace KNmEstmiBD.Tests
         [Fact]
         public void ProgramLogin_DevuelveUsuario_Error_YCanalPerdido()
         {
-            var k = new KNmEstmi();
-            k.Set_Appserver("localhost", servidor.Puerto);
+            var k = Conectar();
             object p_data_out;
             string p_txtError;
-            Assert.Equal(0, k.ProgramLogin(new object[] { "ana", "secreto" }, out p_data_out, out p_txtError));
+            Assert.Equal(0, Login(k, "secreto", out p_data_out, out p_txtError));
             Assert.Equal(new object[] { "ana" }, p_data_out);
 
-            Assert.Equal(1, k.ProgramLogin(new object[] { "ana", "" }, out p_data_out, out p_txtError));
+            Assert.Equal(1, Login(k, "", out p_data_out, out p_txtError));
             Assert.Equal("Usuario y clave son obligatorios", p_txtError);
 
             servidor.Reiniciar();
-            Assert.Equal(0, k.ProgramLogin(new object[] { "ana", "secreto" }, out p_data_out, out p_txtError));
+            Assert.Equal(0, Login(k, "secreto", out p_data_out, out p_txtError));
             Assert.NotEmpty(p_txtError);
         }
 
