@@ -60,8 +60,12 @@ namespace KNmEstmiBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the previous one; every later call goes through
-            // this new channel.
+            // The previous channel, often faulted after a dropped connection, is aborted before it
+            // is replaced; every later call goes through the new channel.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ValreviaDiscovery.ServiceWrapper<KNmEstmiBD.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
             
         }
