@@ -17,7 +17,7 @@ public interface IKNmEstmi
         /// <summary>
         /// Must be called before any other member, because it creates the channel they all use.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         //Login de Conexión
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);

@@ -29,8 +29,8 @@ namespace KNmEstmiBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KNmEstmi()
         {
@@ -43,7 +43,7 @@ namespace KNmEstmiBD
         {
             // Reuses the connection values and login data stored by the last Set_Appserver and
             // ProgramLogin calls, so both must have run once before a reconnect can succeed.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A login result of 1 is treated as failure and its error text becomes the COM error;
             // any other result, including the 0 that ProgramLogin returns after a communication or
             // timeout error, lets the caller retry its request.
@@ -56,17 +56,17 @@ namespace KNmEstmiBD
         /// <summary>
         /// Metodo para asignar los parametros de conexion con el servidor y crear el canal
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The previous channel, often faulted after a dropped connection, is aborted before it
             // is replaced; every later call goes through the new channel.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ValreviaDiscovery.ServiceWrapper<KNmEstmiBD.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
+            com = new ValreviaDiscovery.ServiceWrapper<KNmEstmiBD.ServiceReference.IAppServerWcf>(host, port).Channel;
             
         }
 
