@@ -153,7 +153,7 @@ namespace KNmEstmiBD
             // An object[] from the client is passed on as is; any other value, including the ""
             // that replaced DBNull above, is wrapped as the single element of a new array, so a
             // scalar 5 becomes { 5 }.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 Prms = (object[])Params;
             }
@@ -420,9 +420,7 @@ namespace KNmEstmiBD
         {
             try
             {
-                DateTime Data = com.BuscarFechaServidor();
-                return Data;
-
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -497,8 +495,7 @@ namespace KNmEstmiBD
             try
             {
                 object[] p_dato = (object[])pDataIN;
-                int p_data = com.GenerarRMT(p_dato);
-                return p_data;
+                return com.GenerarRMT(p_dato);
             }
             catch (FaultException ex)
             {
